@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using EasyModbus;
 
@@ -74,7 +75,7 @@ namespace proGarnorexMB
         /// <summary>
         /// Method for reading parameters of robot.
         /// </summary>
-        private void GetParameters(string strIp, int intPort)
+        public void GetParameters(string strIp, int intPort)
         {
             // Any exception stops the sequence at that point, so fields assigned before it hold
             // new values while later ones keep whatever they held before, and one set of fields
@@ -143,6 +144,41 @@ namespace proGarnorexMB
             {
 
             }
+        }
+
+        /// <summary>
+        /// The latest values, one "name: value" line each, in field order.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Join(Environment.NewLine,
+                "Version: " + strVersion,
+                "Robot mode: " + strRobotMode,
+                "Power on robot: " + strPowerOnRobot,
+                "Base joint angle: " + strBaseJointAngle,
+                "Shoulder joint angle: " + strShoulderJointAngle,
+                "Elbow joint angle: " + strElbowJointAngle,
+                "Wrist 1 joint angle: " + strWrist1JointAngle,
+                "Wrist 2 joint angle: " + strWrist2JointAngle,
+                "Wrist 3 joint angle: " + strWrist3JointAngle,
+                "Base joint angle velocity: " + strBaseJointAngleVelocity,
+                "Shoulder joint angle velocity: " + strShoulderJointAngleVelocity,
+                "Elbow joint angle velocity: " + strElbowJointAngleVelocity,
+                "Wrist 1 joint angle velocity: " + strWrist1JointAngleVelocity,
+                "Wrist 2 joint angle velocity: " + strWrist2JointAngleVelocity,
+                "Wrist 3 joint angle velocity: " + strWrist3JointAngleVelocity,
+                "Base joint angle current: " + strBaseJointAngleCurrent,
+                "Shoulder joint angle current: " + strShoulderJointAngleCurrent,
+                "Elbow joint angle current: " + strElbowJointAngleCurrent,
+                "Wrist 1 joint angle current: " + strWrist1JointAngleCurrent,
+                "Wrist 2 joint angle current: " + strWrist2JointAngleCurrent,
+                "Wrist 3 joint angle current: " + strWrist3JointAngleCurrent,
+                "Base joint temperature: " + strBaseJointAngleTemp,
+                "Shoulder joint temperature: " + strShoulderJointAngleTemp,
+                "Elbow joint temperature: " + strElbowJointAngleTemp,
+                "Wrist 1 joint temperature: " + strWrist1JointAngleTemp,
+                "Wrist 2 joint temperature: " + strWrist2JointAngleTemp,
+                "Wrist 3 joint temperature: " + strWrist3JointAngleTemp);
         }
     }
 }

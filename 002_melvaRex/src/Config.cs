@@ -11,6 +11,10 @@ namespace melvaRex
         /// </summary>
         public const int intPollingInterval = 200;
         public const long lngRobotPort = 29999;
+        /// <summary>
+        /// The robot's Modbus TCP port.
+        /// </summary>
+        public const int intModbusPort = 502;
 
     }
 
