@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using melvaRex;
 using proGarnorexMB;
 using RobotStandIn;
@@ -27,10 +28,13 @@ public class RobotTests
             { 255, 3 }, { 256, 10 }, { 257, 7 }, { 258, 1 }, { 270, 0x1234 }, { 275, 0xAB },
             { 280, 0xFFFF }, { 284, 2 }, { 291, 0xC0 }, { 295, 5 }, { 300, 0x2A }, { 305, 0x3B }
         };
-        int port = StandIn.Serve(0, client => StandIn.Modbus(client, registers));
+        ManualResetEvent closed = new ManualResetEvent(false);
+        int port = StandIn.Serve(0, client => { StandIn.Modbus(client, registers); closed.Set(); });
         Parameters parameters = new Parameters();
 
         parameters.GetParameters("127.0.0.1", port);
+
+        Assert.True(closed.WaitOne(5000), "the Modbus connection is left open");
 
         string text = parameters.ToString();
         foreach (string line in new[] { "Version: 0003-000A", "Robot mode: 0007", "Power on robot: 0001",
@@ -59,10 +63,18 @@ public class RobotTests
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 
-        Assert.Equal(1, new Robot().ControlRobot("power on", "127.0.0.1", port));
+        Robot robot = new Robot();
+
+        Assert.Equal(1, robot.ControlRobot("power on", "127.0.0.1", port));
 
         using (TcpClient client = listener.AcceptTcpClient())
+        {
             Assert.Equal("power on\n", Encoding.ASCII.GetString(new BinaryReader(client.GetStream()).ReadBytes(9)));
+            // The next command closes this connection before it connects again.
+            Assert.Equal(1, robot.ControlRobot("brake release", "127.0.0.1", port));
+            Assert.True(client.Client.Poll(0, SelectMode.SelectRead));
+            Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
+        }
         listener.Stop();
     }
 

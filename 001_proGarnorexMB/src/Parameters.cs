@@ -80,10 +80,10 @@ namespace proGarnorexMB
             // Any exception stops the sequence at that point, so fields assigned before it hold
             // new values while later ones keep whatever they held before, and one set of fields
             // can mix two polls. Nothing is reported to the caller.
+            //connect
+            ModbusClient mbClient = new ModbusClient(strIp, intPort);
             try
             {
-                //connect
-                ModbusClient mbClient = new ModbusClient(strIp, intPort);
                 // The client is connected before any read, since every request below goes over
                 // this connection.
                 mbClient.Connect();
@@ -143,6 +143,11 @@ namespace proGarnorexMB
             catch
             {
 
+            }
+            finally
+            {
+                //disconnect
+                mbClient.Disconnect();
             }
         }
 

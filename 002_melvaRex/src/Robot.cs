@@ -8,8 +8,8 @@ using System.Threading;
 namespace melvaRex
 {
     /// <summary>
-    /// Each ControlRobot call opens a new TcpClient and replaces client and n; earlier connections
-    /// are not closed here.
+    /// Each ControlRobot call opens a new TcpClient and replaces client and n; the earlier connection
+    /// is closed first.
     /// </summary>
     class Robot
     {
@@ -30,6 +30,8 @@ namespace melvaRex
                 // Convert.ToInt32 throws OverflowException when lngPort exceeds int range, and
                 // TcpClient rejects ports outside 0-65535; both land in the catch and return 0.
                 port = Convert.ToInt32(lngPort);
+                if (client != null)
+                    client.Close();
                 client = new TcpClient(IpAddress, port);
                 n = client.GetStream();
                 if (client.Connected)

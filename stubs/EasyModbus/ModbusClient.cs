@@ -10,6 +10,7 @@ namespace EasyModbus
     {
         private readonly string ipAddress;
         private readonly int port;
+        private TcpClient tcpClient;
         private NetworkStream stream;
         private ushort transactionId;
 
@@ -21,7 +22,17 @@ namespace EasyModbus
 
         public void Connect()
         {
-            stream = new TcpClient(ipAddress, port).GetStream();
+            tcpClient = new TcpClient(ipAddress, port);
+            stream = tcpClient.GetStream();
+        }
+
+        /// <summary>
+        /// Closes the connection, if one was made.
+        /// </summary>
+        public void Disconnect()
+        {
+            if (tcpClient != null)
+                tcpClient.Close();
         }
 
         /// <summary>
