@@ -8,8 +8,8 @@ using System.Threading;
 namespace melvaRex
 {
     /// <summary>
-    /// Each ControlRobot call opens a new TcpClient and replaces client and n; the earlier connection
-    /// is closed first.
+    /// Each ControlRobot call opens a new TcpClient and replaces client and stream; the earlier
+    /// connection is closed first.
     /// </summary>
     class Robot
     {
@@ -18,9 +18,9 @@ namespace melvaRex
         int port;
         private Thread connectionCheck;
 
-        private byte[] arrayBytesAnswer;
+        private byte[] arrayBytesCommand;
         private TcpClient client;
-        private NetworkStream n;
+        private NetworkStream stream;
         public int ConnectRobot(string strIp, long lngPort)
         {
             int intConnectionStatus = 0;
@@ -33,7 +33,7 @@ namespace melvaRex
                 if (client != null)
                     client.Close();
                 client = new TcpClient(IpAddress, port);
-                n = client.GetStream();
+                stream = client.GetStream();
                 if (client.Connected)
                 {
                     intConnectionStatus = 1;
@@ -55,8 +55,8 @@ namespace melvaRex
             {
                 // The controller reads one command per line, so a newline is appended; ASCII
                 // encoding turns any non-ASCII character into '?'.
-                arrayBytesAnswer = System.Text.Encoding.ASCII.GetBytes(strAction + "\n");
-                if (WriteOnRobot(n,arrayBytesAnswer) == 1)
+                arrayBytesCommand = System.Text.Encoding.ASCII.GetBytes(strAction + "\n");
+                if (WriteOnRobot(stream,arrayBytesCommand) == 1)
                     return 1;
                 else
                     return 0;
@@ -65,12 +65,12 @@ namespace melvaRex
                 return 0;
         }
 
-        private int WriteOnRobot(NetworkStream n1 ,byte[] arrayBytesAnswer1)
+        private int WriteOnRobot(NetworkStream stream ,byte[] arrayBytesCommand)
         {
             try
             {
                 // Success only means the bytes were handed to the stream; no reply is read.
-                n1.Write(arrayBytesAnswer1, 0, arrayBytesAnswer1.Length);
+                stream.Write(arrayBytesCommand, 0, arrayBytesCommand.Length);
                 return 1;
             }
             catch
