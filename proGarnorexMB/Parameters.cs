@@ -90,16 +90,15 @@ namespace proGarnorexMB
                 //Read Discrete Input [function code 2]
                 //Discrete Input: 0 - 7
                 bool[] discreteInputs = mbClient.ReadDiscreteInputs(0, 8);
-                int[] intDiscreteInputs = { 1, 2, 3, 4, 5 };
                 //read holding registers [address 255]
-                int[] inregHoldingRegistersInitVal = mbClient.ReadHoldingRegisters(255, 4);
+                int[] intRegHoldingRegistersInitVal = mbClient.ReadHoldingRegisters(255, 4);
                 // The version is two registers joined by a dash, each padded to four uppercase hex
                 // digits; for example 3 and 10 become "0003-000A".
-                strVersion = inregHoldingRegistersInitVal[0].ToString("X4") + "-" + inregHoldingRegistersInitVal[1].ToString("X4");
+                strVersion = intRegHoldingRegistersInitVal[0].ToString("X4") + "-" + intRegHoldingRegistersInitVal[1].ToString("X4");
                 // "X4" pads to at least four digits but never truncates, so a value above FFFF
                 // gives a longer string.
-                strRobotMode = inregHoldingRegistersInitVal[2].ToString("X4");
-                strPowerOnRobot = inregHoldingRegistersInitVal[3].ToString("X4");
+                strRobotMode = intRegHoldingRegistersInitVal[2].ToString("X4");
+                strPowerOnRobot = intRegHoldingRegistersInitVal[3].ToString("X4");
                 //read holding registers [address 270 - 275]
                 int[] intRegHoldingRegisters1 = mbClient.ReadHoldingRegisters(270, 6);
                 // Each joint block is read with a count of 6, so indexes 0 to 5 are valid. The
